@@ -13,7 +13,7 @@ namespace CraftingAndCookingDecluttered
         /// Prefab name -> (commonly found biome, category/subcategory as labelled on the wiki).
         /// Either value is empty where the wiki gives none.
         /// </summary>
-        public static readonly Dictionary<string, (string biome, string category)> Items = new Dictionary<string, (string, string)>
+        public static readonly Dictionary<string, (string Tier, string Category)> Items = new Dictionary<string, (string, string)>
         {
             // Entries are set through the indexer, not with Add, so a key written twice raises no
             // error when the type initializes. The later line silently replaces the earlier value.
