@@ -92,9 +92,10 @@ static class Biomes
         return tier != Unknown;
     }
 
-    // For dump.csv: tells an override apart from the wiki from a derived value
+    // For dump.csv: tells an override apart from the wiki from a derived value; a wiki tier that
+    // ingredients raise counts as derived.
     public static bool FromWiki(Recipe r)
-        => Wiki(r.m_item.name, out _) && !overrides.ContainsKey(r.m_item.name);
+        => Wiki(r.m_item.name, out var w) && !overrides.ContainsKey(r.m_item.name) && w == OfRecipe(r);
 
     /// <summary>
     /// An override wins outright. A wiki tier is a floor that ingredients can raise but never

@@ -167,13 +167,16 @@ public class BiomesTests : World
         var forged = Recipe(Item("TestForged"), Item("Wood"));
         forged.m_craftingStation = station;
         forged.m_enabled = false;
-        Load(new[] { Recipe(Item("Club"), Item("Wood")), forged, Recipe(quoted, Item("Wood")) }, "TestForged = Swamp");
+        var late = Item("TestLate");
+        Spawn(late.gameObject, Biome.Plains);
+        Load(new[] { Recipe(Item("Club"), Item("Wood")), forged, Recipe(quoted, Item("Wood")), Recipe(Item("Club"), late) }, "TestForged = Swamp");
 
         Assert.Equal(new[] {
             "prefab,name,station,enabled,biome,biome_source,category,category_source",
             "Club,\"Club\",(hand),yes,Meadows,wiki,Weapons > Clubs,wiki",
             "TestForged,\"TestForged\",forge,no,Swamp,override,Materials > Materials,derived",
             "TestQuoted,\"The 'Big' One\",(hand),yes,Meadows,derived,Materials > Materials,derived",
+            "Club,\"Club\",(hand),yes,Plains,derived,Weapons > Clubs,wiki",
         }, File.ReadAllLines(ConfigFile("dump.csv")));
     }
 
