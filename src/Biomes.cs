@@ -196,7 +196,7 @@ static class Biomes
     public static ItemDrop ProductOf(string name)
     {
         Build();
-        if (convertsTo.TryGetValue(name, out var smelted)) return smelted;
+        if (convertsTo.TryGetValue(name, out var converted)) return converted;
         if (!name.EndsWith("Uncooked", StringComparison.Ordinal) || !ObjectDB.instance) return null;
         var prefab = ObjectDB.instance.GetItemPrefab(name[..^"Uncooked".Length]);
         return prefab ? prefab.GetComponent<ItemDrop>() : null;

@@ -18,12 +18,12 @@ static class Categories
     /// </summary>
     public static string Of(ItemDrop item)
     {
-        string cat = WikiData.Items.TryGetValue(item.name, out var wikied) ? wikied.Category : "";
+        string cat = WikiData.Items.TryGetValue(item.name, out var entry) ? entry.Category : "";
         // Without a wiki entry, a fermenter input takes its product's category, so a mead base
         // sorts with its mead. The identity check stops an item that ferments into itself from
         // recursing forever.
-        if (cat == "" && Biomes.FermentsTo(item.name) is { } source && source != item)
-            return Of(source);
+        if (cat == "" && Biomes.FermentsTo(item.name) is { } fermented && fermented != item)
+            return Of(fermented);
         // A bare "Food" from the wiki carries no type, so stats decide it as for an unlisted item.
         if (cat == "" || cat == "Food")
             cat = Fallback(item.m_itemData.m_shared);
