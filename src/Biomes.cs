@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using BepInEx;
-using HarmonyLib;
 using UnityEngine;
 
 namespace CraftingAndCookingDecluttered;
